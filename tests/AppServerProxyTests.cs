@@ -34,22 +34,7 @@ namespace AppServerClient.Tests
         }
 
         [Fact]
-        public void LoginReturnsUserAndServerDate()
-        {
-            using (AppServerProxy proxy = new AppServerProxy())
-            {
-                proxy.Set_Appserver(server.Address, "AppServer");
-                object dataOut;
-                string error;
-                Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
-                Assert.Equal("ana", ((object[])dataOut)[0]);
-                Assert.IsType<DateTime>(((object[])dataOut)[1]);
-                Assert.Equal("", error);
-            }
-        }
-
-        [Fact]
-        public void RefusedLoginReturnsServerError()
+        public void LoginRefusesOrReturnsUserAndServerDate()
         {
             using (AppServerProxy proxy = new AppServerProxy())
             {
@@ -59,6 +44,11 @@ namespace AppServerClient.Tests
                 Assert.Equal(1, proxy.ProgramLogin(new object[] { "ana", "" }, out dataOut, out error));
                 Assert.Empty((object[])dataOut);
                 Assert.NotEmpty(error);
+
+                Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
+                Assert.Equal("ana", ((object[])dataOut)[0]);
+                Assert.IsType<DateTime>(((object[])dataOut)[1]);
+                Assert.Equal("", error);
             }
         }
 
