@@ -84,19 +84,10 @@ namespace AppServerClient
             catch (System.ServiceModel.CommunicationException e)
             {
                 // A communication failure is taken as a dropped session: the channel is rebuilt
-                // and the stored login replayed once, then the call is repeated; a second failure
-                // is not caught here and reaches COM as whatever exception it is.
+                // and the stored login replayed once, but the updates are not sent again, as the
+                // server may already have applied them before the reply was lost.
                 InicializaServer();
-                object v;
-                v = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (v == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return v;
-                }
+                throw new COMException(e.Message);
             }
             catch (System.TimeoutException e)
             {
@@ -310,7 +301,7 @@ namespace AppServerClient
         #region Metodos Publicos
 
         /// <summary>
-        /// Each call builds a new channel and the old one is replaced without being closed; the two
+        /// Each call builds a new channel and aborts the old one, which is often faulted; the two
         /// values are kept for reconnects.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
@@ -318,6 +309,10 @@ namespace AppServerClient
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<IAppServerService> x = new ServiceWrapper<IAppServerService>(valueA, valueB);
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             this.com = x.Channel;
         }
 

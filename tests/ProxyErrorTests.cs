@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
@@ -24,23 +25,43 @@ namespace AppServerClient.Tests
 
         /// <summary>
         /// A channel whose session dropped: every call throws CommunicationException, which Mono's
-        /// WCF never raises over the wire.
+        /// WCF never raises over the wire. Given the real channel, it first makes the call on it, as
+        /// when only the reply is lost. It casts to IClientChannel, and Abort does nothing.
         /// </summary>
-        private class DroppedChannel : RealProxy
+        private class DroppedChannel : RealProxy, IRemotingTypeInfo
         {
-            public DroppedChannel() : base(typeof(IAppServerService))
+            private readonly object reached;
+
+            public DroppedChannel(object reached) : base(typeof(IAppServerService))
             {
+                this.reached = reached;
+            }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return true;
             }
 
             public override IMessage Invoke(IMessage msg)
             {
-                return new ReturnMessage(new CommunicationException("Sesión perdida"), (IMethodCallMessage)msg);
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                if (call.MethodName == "Abort")
+                {
+                    return new ReturnMessage(null, null, 0, null, call);
+                }
+                if (reached != null)
+                {
+                    call.MethodBase.Invoke(reached, call.Args);
+                }
+                return new ReturnMessage(new CommunicationException("Sesión perdida"), call);
             }
         }
 
-        private static object Drop(AppServerProxy proxy)
+        private static object Drop(AppServerProxy proxy, object reached = null)
         {
-            object channel = new DroppedChannel().GetTransparentProxy();
+            object channel = new DroppedChannel(reached).GetTransparentProxy();
             Com.SetValue(proxy, channel);
             return channel;
         }
@@ -64,8 +85,11 @@ namespace AppServerClient.Tests
                 object owner = null;
                 object parameters = "";
                 int count;
-                Drop(proxy);
-                Assert.Equal(DBNull.Value, proxy.AS_ApplyUpdates("reconexion", "reconexion;1", 0, out count, ref owner));
+                // Only the reply to the updates is lost: the session is rebuilt, but the updates
+                // are not sent again, so the records below hold them once.
+                object lost = Drop(proxy, Com.GetValue(proxy));
+                Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("reconexion", "reconexion;1", 0, out count, ref owner));
+                Assert.NotSame(lost, Com.GetValue(proxy));
                 Drop(proxy);
                 Assert.Equal("reconexion;1", proxy.AS_GetRecords("reconexion", -1, out count, 0, null, ref parameters, ref owner));
                 Drop(proxy);
