@@ -30,8 +30,8 @@ namespace AppServerClient
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;        
+        private string g_serverAddress;
+        private string g_serviceName;        
 
         public AppServerProxy()
         {            
@@ -48,7 +48,7 @@ namespace AppServerClient
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
                 // A nonzero login result means the server refused the replayed login, so the
@@ -304,11 +304,11 @@ namespace AppServerClient
         /// Each call builds a new channel and aborts the old one, which is often faulted; the two
         /// values are kept for reconnects.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String serverAddress, String serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IAppServerService> x = new ServiceWrapper<IAppServerService>(valueA, valueB);
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
+            ServiceWrapper<IAppServerService> x = new ServiceWrapper<IAppServerService>(serverAddress, serviceName);
             if (com != null)
             {
                 ((IClientChannel)com).Abort();

@@ -15,7 +15,7 @@ namespace AppServerClient
         /// <summary>
         /// Must be called first: it creates the channel that every other member uses.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String serverAddress, String serviceName);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -11,10 +11,10 @@ namespace AppServer
         /// <summary>
         /// Hosts the service at the address that ServiceWrapper builds from the same two values.
         /// </summary>
-        public static ServiceHost Host(string valueA, string valueB)
+        public static ServiceHost Host(string serverAddress, string serviceName)
         {
             ServiceHost host = new ServiceHost(typeof(AppServerService));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://" + serverAddress + "/" + serviceName);
             host.Open();
             return host;
         }
