@@ -17,7 +17,7 @@ namespace AppServerClient
         /// Null until Set_Appserver runs, so any call made before it fails with a null reference
         /// that the general handler turns into a COMException.
         /// </summary>
-        private IAppServerService com;        
+        private IAppServerService channel;        
         /// <summary>
         /// Shown to the user on timeouts and, in the business calls, on communication failures,
         /// where no automatic re-login happens.
@@ -65,7 +65,7 @@ namespace AppServerClient
             try
             {
                 object v;
-                v = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                v = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (v == null)
                 {
                     // COM callers expect a variant, so a null result goes back as DBNull instead
@@ -128,7 +128,7 @@ namespace AppServerClient
             try
             {
                 object p;
-                p = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
+                p = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
                 // The caller's Params is always cleared to an empty string after the call, so
                 // parameter values returned by the server through lParams are not passed back.
                 Params = "";
@@ -142,7 +142,7 @@ namespace AppServerClient
             {
                 InicializaServer();
                 object p;
-                p = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
+                p = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
                 Params = "";
                 return p;
             }
@@ -174,7 +174,7 @@ namespace AppServerClient
             }            
             try
             {                
-                return com.AS_DataRequest(ProviderName, lData);
+                return channel.AS_DataRequest(ProviderName, lData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -183,7 +183,7 @@ namespace AppServerClient
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, lData);
+                return channel.AS_DataRequest(ProviderName, lData);
             }
             catch (System.TimeoutException e)
             {
@@ -199,7 +199,7 @@ namespace AppServerClient
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -208,7 +208,7 @@ namespace AppServerClient
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (System.TimeoutException e)
             {
@@ -224,7 +224,7 @@ namespace AppServerClient
         {
             try
             {                
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -233,7 +233,7 @@ namespace AppServerClient
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -249,7 +249,7 @@ namespace AppServerClient
         {
             try
             {                
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -258,7 +258,7 @@ namespace AppServerClient
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -274,7 +274,7 @@ namespace AppServerClient
         {
             try
             {                
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -308,12 +308,12 @@ namespace AppServerClient
         {
             g_serverAddress = serverAddress;
             g_serviceName = serviceName;
-            ServiceWrapper<IAppServerService> x = new ServiceWrapper<IAppServerService>(serverAddress, serviceName);
-            if (com != null)
+            ServiceWrapper<IAppServerService> wrapper = new ServiceWrapper<IAppServerService>(serverAddress, serviceName);
+            if (channel != null)
             {
-                ((IClientChannel)com).Abort();
+                ((IClientChannel)channel).Abort();
             }
-            this.com = x.Channel;
+            this.channel = wrapper.Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -327,7 +327,7 @@ namespace AppServerClient
                 // as a COMException.
                 object[] pDataIN = (object[]) p_data_in;
                 object[] pDataOUT;
-                int p = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int p = channel.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return p;
             }
@@ -339,7 +339,7 @@ namespace AppServerClient
             {
                 // Both branches throw the same message, so the channel state does not change the
                 // outcome.
-                if (((IClientChannel) com).State != System.ServiceModel.CommunicationState.Opened)
+                if (((IClientChannel) channel).State != System.ServiceModel.CommunicationState.Opened)
                 {                    
                     throw new COMException(e.Message);
                 }
@@ -376,7 +376,7 @@ namespace AppServerClient
             try
             {
                 object[] pData;
-                int p = com.Generic(data, out pData);
+                int p = channel.Generic(data, out pData);
                 pDataOUT = pData;
                 return p;
             }
@@ -405,7 +405,7 @@ namespace AppServerClient
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -429,7 +429,7 @@ namespace AppServerClient
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -456,7 +456,7 @@ namespace AppServerClient
             {
                 object[] pArrProgramaCast = (object[])pArrPrograma;
                 object[] pData;
-                com.BuscarPathProgramaArreglo(pArrProgramaCast, pStParams, pStTipUsua, pStCodUsua, out pData);
+                channel.BuscarPathProgramaArreglo(pArrProgramaCast, pStParams, pStTipUsua, pStCodUsua, out pData);
                 pDataOUT = pData;
             }
             catch (System.ServiceModel.FaultException e)
@@ -482,7 +482,7 @@ namespace AppServerClient
             try
             {
                 object[] data = (object[])pDataIN;
-                int p= com.GenerarRMT(data);
+                int p= channel.GenerarRMT(data);
                 return p;
             }
 
@@ -509,7 +509,7 @@ namespace AppServerClient
             try
             {
                 object[] data = (object[])pDataIN;
-                com.AsignaEmpresa(data);
+                channel.AsignaEmpresa(data);
             }
 
             catch (System.ServiceModel.FaultException e)
@@ -536,7 +536,7 @@ namespace AppServerClient
             {
                 object[] data = (object[])pDataIN;
                 object[] pdata;
-                int p = com.EjecutarSQL(data,out pdata, out pStError);
+                int p = channel.EjecutarSQL(data,out pdata, out pStError);
                 pDataOUT = pdata;
                 return p;
             }
@@ -573,15 +573,15 @@ namespace AppServerClient
         {
             // A faulted channel throws on Close, so it is aborted instead; a channel in any other
             // state is closed.
-            if (com != null)
+            if (channel != null)
             {
-                if (((IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((IClientChannel)channel).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.IClientChannel)com).Abort();
+                    ((System.ServiceModel.IClientChannel)channel).Abort();
                 }
                 else
                 {
-                    ((System.ServiceModel.IClientChannel)com).Close();
+                    ((System.ServiceModel.IClientChannel)channel).Close();
                 }
             }            
         }

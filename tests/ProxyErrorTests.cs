@@ -15,7 +15,7 @@ namespace AppServerClient.Tests
     /// </summary>
     public class ProxyErrorTests : IClassFixture<StandInServer>
     {
-        private static readonly FieldInfo Com = typeof(AppServerProxy).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo ChannelField = typeof(AppServerProxy).GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance);
         private readonly StandInServer server;
 
         public ProxyErrorTests(StandInServer server)
@@ -62,7 +62,7 @@ namespace AppServerClient.Tests
         private static object Drop(AppServerProxy proxy, object reached = null)
         {
             object channel = new DroppedChannel(reached).GetTransparentProxy();
-            Com.SetValue(proxy, channel);
+            ChannelField.SetValue(proxy, channel);
             return channel;
         }
 
@@ -87,9 +87,9 @@ namespace AppServerClient.Tests
                 int count;
                 // Only the reply to the updates is lost: the session is rebuilt, but the updates
                 // are not sent again, so the records below hold them once.
-                object lost = Drop(proxy, Com.GetValue(proxy));
+                object lost = Drop(proxy, ChannelField.GetValue(proxy));
                 Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("reconexion", "reconexion;1", 0, out count, ref owner));
-                Assert.NotSame(lost, Com.GetValue(proxy));
+                Assert.NotSame(lost, ChannelField.GetValue(proxy));
                 Drop(proxy);
                 Assert.Equal("reconexion;1", proxy.AS_GetRecords("reconexion", -1, out count, 0, null, ref parameters, ref owner));
                 Drop(proxy);
@@ -127,7 +127,7 @@ namespace AppServerClient.Tests
             {
                 Assert.Contains("inactividad", Assert.Throws<COMException>(call).Message);
             }
-            Assert.Same(channel, Com.GetValue(proxy));
+            Assert.Same(channel, ChannelField.GetValue(proxy));
         }
 
         [Fact]
