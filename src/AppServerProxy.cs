@@ -482,8 +482,7 @@ namespace AppServerClient
             try
             {
                 object[] data = (object[])pDataIN;
-                int p= channel.GenerarRMT(data);
-                return p;
+                return channel.GenerarRMT(data);
             }
 
             catch (System.ServiceModel.FaultException e)
